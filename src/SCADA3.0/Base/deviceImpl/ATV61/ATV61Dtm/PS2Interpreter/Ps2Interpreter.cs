@@ -258,8 +258,8 @@ namespace Ps2Interpreter
             UriBuilder uri = new UriBuilder(codeBase);
             string path = Uri.UnescapeDataString(uri.Path);
 
-            string gpDllFilePath = Path.GetDirectoryName(path) + "\\" + gpDllPath;
-            string wrapperDllFilePath = Path.GetDirectoryName(path) + "\\ATV61PS2Wrapper.dll";
+            string gpDllFilePath = Path.Combine(Path.GetDirectoryName(path), gpDllPath);
+            string wrapperDllFilePath = Path.Combine(Path.GetDirectoryName(path), "ATV61PS2Wrapper.dll");
 
             //In case of porting SoMove test harness as .dll in the Api of Macrocad for exemple
             if (this.kernel != null && kernel.FilesManager.DataFolderZipped == true)
@@ -2194,7 +2194,7 @@ namespace Ps2Interpreter
             IsolatedStorageFile isoStore = IsolatedStorageFile.GetStore(IsolatedStorageScope.User | IsolatedStorageScope.Assembly, (Type)null, (Type)null);
             string isoFileName = Path.GetRandomFileName();
             IsolatedStorageFileStream isoStream = new IsolatedStorageFileStream(isoFileName, FileMode.Create, isoStore);
-            string isoFullPath = isoStream.GetType().GetField("m_FullPath", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(isoStream).ToString();
+            string isoFullPath = isoStream.GetType().GetField("_fullPath", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(isoStream).ToString();
 
             FileStream gpStream = new FileStream(gpFullDllPath, FileMode.Open, FileAccess.Read, FileShare.Read);
             byte[] buffer = new byte[gpStream.Length];
