@@ -280,6 +280,7 @@ namespace Ps2Interpreter
                 this.wrapperDllHandle = LibraryManager.LibraryLoader(wrapperDllFilePath);
             }
 
+            ret = false;
             if (this.wrapperDllHandle == IntPtr.Zero)
             {
                 return ret;
