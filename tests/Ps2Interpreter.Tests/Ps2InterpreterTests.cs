@@ -216,6 +216,11 @@ namespace Ps2Interpreter.Tests
             Assert.Empty(this.interpreter.getParametersMnemo());
             Assert.Empty(this.interpreter.GetFamiliesDictionary());
             Assert.Equal(IntPtr.Zero, this.interpreter.PParameterManagment);
+
+            // A second finalize, and a new load of the same object, work as the first.
+            this.interpreter.FinalizePam();
+            this.Load();
+            Assert.Equal(13, this.interpreter.getParametersMnemo().Count);
         }
 
         [Fact]

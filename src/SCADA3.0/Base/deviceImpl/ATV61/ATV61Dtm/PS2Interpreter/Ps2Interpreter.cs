@@ -367,7 +367,10 @@ namespace Ps2Interpreter
                     throw new ArgumentException("The consistency has not been disbale correctly");
                 }
 
-                throw new ArgumentException("The factory settings has failed");
+                if (!ret)
+                {
+                    throw new ArgumentException("The factory settings has failed");
+                }
             }
 
             return ret;
@@ -386,7 +389,6 @@ namespace Ps2Interpreter
             }
 
             this.m_dicoFamiliesByIndex.Clear();
-            this.m_dicoFamiliesByIndex = null;
 
             foreach (KeyValuePair<int, IntPtr> kvp in this.m_dicoBlocksByIndex)
             {
@@ -396,7 +398,6 @@ namespace Ps2Interpreter
             }
 
             this.m_dicoBlocksByIndex.Clear();
-            this.m_dicoBlocksByIndex = null;
 
             foreach (KeyValuePair<int, IntPtr> kvp in this.m_dicoAppFctsByIndex)
             {
@@ -406,7 +407,6 @@ namespace Ps2Interpreter
             }
 
             this.m_dicoAppFctsByIndex.Clear();
-            this.m_dicoAppFctsByIndex = null;
             this.DestroyInstanceGP(this.m_pParameterManagement);
             this.m_pParameterManagement = IntPtr.Zero;
 
