@@ -39,7 +39,7 @@ namespace Ps2Interpreter
         public static extern bool read_value(IntPtr pIPam, ref ushort out_value_of_parameter, ushort logical_address);
 
         [DllImport(wrapperPath, CallingConvention = CallingConvention.StdCall)]
-        public static extern IntPtr get_PM_applicative_function(IntPtr pIPam, ref Int32 Int32ernal_index, ushort logical_address);
+        public static extern IntPtr get_PM_applicative_function(IntPtr pIPam, ref Int32 internal_index, ushort logical_address);
         [DllImport(wrapperPath, CallingConvention = CallingConvention.StdCall)]
         public static extern bool release_PM_applicative_function(IntPtr pIPam, IntPtr pAppFct);
 
