@@ -259,7 +259,7 @@ namespace Ps2Interpreter
             string path = Uri.UnescapeDataString(uri.Path);
 
             string gpDllFilePath = Path.Combine(Path.GetDirectoryName(path), gpDllPath);
-            string wrapperDllFilePath = Path.Combine(Path.GetDirectoryName(path), "ATV61PS2Wrapper.dll");
+            string wrapperDllFilePath = Path.Combine(Path.GetDirectoryName(path), Wrapper.wrapperPath);
 
             //In case of porting SoMove test harness as .dll in the Api of Macrocad for exemple
             if (this.kernel != null && kernel.FilesManager.DataFolderZipped == true)
@@ -269,7 +269,7 @@ namespace Ps2Interpreter
 
                 if (files != null && files.Length > 0)
                 {
-                    gpDllFilePath = files[0];
+                    gpDllFilePath = files[_ArrayFirstIndex];
                 }
             }
             ret = ChecksumValidator.ValidateChecksum(gpDllFilePath, ChecksumManager.PossibleGHashKeys);
@@ -1206,13 +1206,13 @@ namespace Ps2Interpreter
 
             if (param.IsSigned)
             {
-                if (value < -32768)
+                if (value < short.MinValue)
                 {
-                    usValue = (ushort)Math.Abs(-32768);
+                    usValue = unchecked((ushort)short.MinValue);
                 }
-                else if (value > 32767)
+                else if (value > short.MaxValue)
                 {
-                    usValue = (ushort)32767;
+                    usValue = (ushort)short.MaxValue;
                 }
                 else
                 {
