@@ -264,8 +264,7 @@ namespace Ps2Interpreter
             //In case of porting SoMove test harness as .dll in the Api of Macrocad for exemple
             if (this.kernel != null && kernel.FilesManager.DataFolderZipped == true)
             {
-                string[] files = null;
-                files = kernel.FilesManager.ExtractFileToIsoLatedStorage(gpDllFilePath);
+                string[] files = kernel.FilesManager.ExtractFileToIsoLatedStorage(gpDllFilePath);
 
                 if (files != null && files.Length > 0)
                 {
@@ -346,8 +345,7 @@ namespace Ps2Interpreter
         /// </returns>
         public bool ResetToFactorySettings()
         {
-            bool ret = false;
-            ret = Wrapper.back_to_factory_settings(this.m_pParameterManagement);
+            bool ret = Wrapper.back_to_factory_settings(this.m_pParameterManagement);
 
             // If the old method doesn't success, we should use the new method
             // with 15011, 14710 and 14902 registers
@@ -383,27 +381,21 @@ namespace Ps2Interpreter
         {
             foreach (KeyValuePair<int, IntPtr> kvp in this.m_dicoFamiliesByIndex)
             {
-                IntPtr pFamily = kvp.Value;
-
-                Wrapper.release_family(this.m_pDictionary, pFamily);
+                Wrapper.release_family(this.m_pDictionary, kvp.Value);
             }
 
             this.m_dicoFamiliesByIndex.Clear();
 
             foreach (KeyValuePair<int, IntPtr> kvp in this.m_dicoBlocksByIndex)
             {
-                IntPtr pBlock = kvp.Value;
-
-                Wrapper.release_block(this.m_pDictionary, pBlock);
+                Wrapper.release_block(this.m_pDictionary, kvp.Value);
             }
 
             this.m_dicoBlocksByIndex.Clear();
 
             foreach (KeyValuePair<int, IntPtr> kvp in this.m_dicoAppFctsByIndex)
             {
-                IntPtr pAppFct = kvp.Value;
-
-                Wrapper.release_DIC_applicative_function(this.m_pDictionary, pAppFct);
+                Wrapper.release_DIC_applicative_function(this.m_pDictionary, kvp.Value);
             }
 
             this.m_dicoAppFctsByIndex.Clear();
@@ -427,13 +419,13 @@ namespace Ps2Interpreter
         /// <param name="xmlPath">
         /// The XML path.
         /// </param>
-        /// <param name="ValueByMnemo">
+        /// <param name="valueByMnemo">
         /// The value by mnemo.
         /// </param>
         /// <returns>
         /// The Load Device Description <see cref="bool"/>.
         /// </returns>
-        private bool LoadDeviceDescription(string xmlPath, Dictionary<string, ushort> ValueByMnemo)
+        private bool LoadDeviceDescription(string xmlPath, Dictionary<string, ushort> valueByMnemo)
         {
             bool ret = true;
             string ipDescription;
@@ -449,18 +441,14 @@ namespace Ps2Interpreter
 
             ret = Wrapper.load_device_description(this.m_pParameterManagement, ipDescription, ipDescription.Length);
 
-            if (ValueByMnemo != null)
+            if (valueByMnemo != null)
             {
                 ushort address;
-                ushort value;
-                string mnemo;
-                foreach (KeyValuePair<string, ushort> valueByMnemo in ValueByMnemo)
+                foreach (KeyValuePair<string, ushort> kvp in valueByMnemo)
                 {
                     address = 0;
-                    value = valueByMnemo.Value;
-                    mnemo = valueByMnemo.Key;
-                    ret = ret && Wrapper.get_address(this.m_pParameterManagement, ref address, mnemo);
-                    ret = ret && Wrapper.write_value(this.m_pParameterManagement, value, address);
+                    ret = ret && Wrapper.get_address(this.m_pParameterManagement, ref address, kvp.Key);
+                    ret = ret && Wrapper.write_value(this.m_pParameterManagement, kvp.Value, address);
                 }
             }
 
@@ -541,8 +529,7 @@ namespace Ps2Interpreter
                 ushort LogicalAddress = 0;
                 Wrapper.get_FAM_parameter_address_by_index(pFamily, ref LogicalAddress, iParamIndex);
 
-                string Mnemo = string.Empty;
-                Mnemo = Wrapper.get_mnemonic(this.m_pParameterManagement, LogicalAddress);
+                string Mnemo = Wrapper.get_mnemonic(this.m_pParameterManagement, LogicalAddress);
 
                 if (!Mnemo.Equals("XXX") && !Mnemo.Equals("XXX "))
                 {
@@ -591,9 +578,7 @@ namespace Ps2Interpreter
 
             for (ushort iBlock = 0; iBlock < numberOfParameters; iBlock++)
             {
-                string Mnemo = string.Empty;
-
-                Mnemo = Wrapper.get_mnemonic(this.m_pParameterManagement, (ushort)(firstLAddress + iBlock));
+                string Mnemo = Wrapper.get_mnemonic(this.m_pParameterManagement, (ushort)(firstLAddress + iBlock));
 
                 ushort LogicalAddress = 0;
                 Wrapper.get_address(this.m_pParameterManagement, ref LogicalAddress, Mnemo);
@@ -634,9 +619,7 @@ namespace Ps2Interpreter
                 ushort LogicalAddress = 0;
                 Wrapper.get_APF_parameter_address_by_index(pAppFct, ref LogicalAddress, iAppParamIndex);
 
-                string Mnemo = string.Empty;
-
-                Mnemo = Wrapper.get_mnemonic(this.m_pParameterManagement, LogicalAddress);
+                string Mnemo = Wrapper.get_mnemonic(this.m_pParameterManagement, LogicalAddress);
 
                 if (!Mnemo.Equals("XXX") && !Mnemo.Equals("XXX "))
                 {
@@ -939,7 +922,7 @@ namespace Ps2Interpreter
 
             // the returned value is an ushort
             // so convert it into a short in case of a negative value
-            param.EEPROMGetZoneValue = (Parameter.enumEEPROMGPZoneType)(ushort)this.unformat16(usEEPROMGpZone, param);
+            param.EEPROMGetZoneValue = (Parameter.enumEEPROMGPZoneType)this.unformat16(usEEPROMGpZone, param);
         }
 
         /// <summary>
@@ -1179,12 +1162,11 @@ namespace Ps2Interpreter
         {
             if (param.IsSigned)
             {
-                short iValue = (short)value;
-                return iValue;
+                return (short)value;
             }
             else
             {
-                return (int)value;
+                return value;
             }
         }
 
@@ -1544,7 +1526,7 @@ namespace Ps2Interpreter
                 if (numberOfDecimal != param.NbDecimal)
                 {
                     valueHasChanged = true;
-                    param.NbDecimal = (uint)nbDecimal;
+                    param.NbDecimal = numberOfDecimal;
                 }
             }
 
@@ -1875,7 +1857,6 @@ namespace Ps2Interpreter
         /// </returns>
         public int TransformDisplayedValueToRealValue(string sMnemo, string sDispValue)
         {
-            int iRealValue = 0;
             decimal fRealValue = Convert.ToDecimal(sDispValue, CultureInfo.InvariantCulture);
             uint uiNbDecimal = this.GetParameterNumberOfDecimal(sMnemo);
 
@@ -1884,8 +1865,7 @@ namespace Ps2Interpreter
                 fRealValue *= 10;
             }
 
-            iRealValue = Convert.ToInt32(fRealValue, CultureInfo.InvariantCulture);
-            return iRealValue;
+            return Convert.ToInt32(fRealValue, CultureInfo.InvariantCulture);
         }
 
         /// <summary>
@@ -1903,7 +1883,6 @@ namespace Ps2Interpreter
         /// </returns>
         public string TransformRealValueToDisplayedValue(string sMnemo, int iRealValue)
         {
-            string sDispValue = string.Empty;
             decimal fDispValue = Convert.ToDecimal(iRealValue, CultureInfo.InvariantCulture);
             uint uiNbDecimal = this.GetParameterNumberOfDecimal(sMnemo);
 
@@ -1912,8 +1891,7 @@ namespace Ps2Interpreter
                 fDispValue /= 10;
             }
 
-            sDispValue = Convert.ToString(fDispValue, CultureInfo.InvariantCulture);
-            return sDispValue;
+            return Convert.ToString(fDispValue, CultureInfo.InvariantCulture);
         }
 
         //Mnemo End
@@ -2190,8 +2168,6 @@ namespace Ps2Interpreter
         /// </returns>
         private IntPtr CreateInstanceGP(string gpFullDllPath)
         {
-            IntPtr pParameterManagement = IntPtr.Zero;
-
             IsolatedStorageFile isoStore = IsolatedStorageFile.GetStore(IsolatedStorageScope.User | IsolatedStorageScope.Assembly, (Type)null, (Type)null);
             string isoFileName = Path.GetRandomFileName();
             IsolatedStorageFileStream isoStream = new IsolatedStorageFileStream(isoFileName, FileMode.Create, isoStore);
@@ -2204,7 +2180,7 @@ namespace Ps2Interpreter
             isoStream.Close();
             gpStream.Close();
 
-            pParameterManagement = Wrapper.pam_create_instance(isoFullPath);
+            IntPtr pParameterManagement = Wrapper.pam_create_instance(isoFullPath);
             if (pParameterManagement != IntPtr.Zero)
             {
                 this.m_gpDLL.Add(pParameterManagement, isoFileName);
